@@ -314,6 +314,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
                 _videoControl.SetLicenseKey("YOUR-VISIOFORGE-LICENSE-KEY", "Example Company", "licensing@example.com");
                 _videoControl.OnError += VideoControl_OnError;
                 _videoControl.OnLicenseRequired += VideoControl_OnLicenseRequired;
+                _videoControl.MouseHover += VideoControl_MouseHover;
             }
         }
 
