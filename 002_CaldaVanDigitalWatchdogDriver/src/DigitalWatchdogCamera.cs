@@ -22,7 +22,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
         private VFVC _videoControl;
         private string _currentAddress = "";
         private string _currentPort = "";
-        private ProtocolType _currentProtocol = ProtocolType.Rtsp;
+        private Data.ProtocolType _currentProtocol = Data.ProtocolType.Rtsp;
         private string _currentUsername = "";
         private string _currentPassword = "";
         /// <summary>
@@ -391,10 +391,10 @@ namespace CaldaVan.DigitalWatchdog.Driver
                 else
                 {
                     // rtsp connect
-                    if (_currentProtocol == ProtocolType.Rtsp)
+                    if (_currentProtocol == Data.ProtocolType.Rtsp)
                         cameraURL = "rtsp://" + _currentUsername + ":" + _currentPassword + "@" + _currentAddress + ":" +
                                     _currentPort + "/" + _currentCameraID;
-                    else if (_currentProtocol == ProtocolType.Http)
+                    else if (_currentProtocol == Data.ProtocolType.Http)
                     {
                         // Any protocol other than Rtsp or Http leaves cameraURL null, so nothing
                         // connects.
@@ -495,7 +495,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
                     _currentPassword = CameraProperty("ServerPassword");
                     _currentCameraID = CameraProperty("CameraID");
 
-                    _currentProtocol = ProtocolType.Rtsp;
+                    _currentProtocol = Data.ProtocolType.Rtsp;
                     // TryParse writes its default on failure, so an unknown protocol name leaves
                     // Ptsp unset; an unreadable value gives the first enum member, not the Rtsp
                     // set above.

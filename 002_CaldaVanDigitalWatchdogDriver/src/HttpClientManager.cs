@@ -29,7 +29,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
         private static int _port = 80;
         private static string _username = "";
         private static string _password = "";
-        private static ProtocolType _protocol;
+        private static Data.ProtocolType _protocol;
         #endregion Variables (static)
 
         #region IDisposable implementation
@@ -70,7 +70,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
         /// other method writes to it. Calling it again replaces the client without disposing the
         /// previous one.
         /// </summary>
-        public static void Initialize(LoggerBase logger, string address, int port, string username, string password, ProtocolType protocol)
+        public static void Initialize(LoggerBase logger, string address, int port, string username, string password, Data.ProtocolType protocol)
         {
             Logger = logger;
             try
@@ -112,7 +112,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
         /// <summary>
         /// Sets up the underlying HttpClient with the given address and basic authentication credentials.
         /// </summary>
-        private static void SetupClient(string address, int port, string username, string password, ProtocolType protocol)
+        private static void SetupClient(string address, int port, string username, string password, Data.ProtocolType protocol)
         {
             try
             {
