@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 using CaldaVan.CommonUtil;
+using CaldaVan.DigitalWatchdog.Data;
+using CaldaVan.ISTree;
 using CaldaVan.VideoCommon;
 using CaldaVan.WinForms.VideoView;
 using VFVC = VisioForge.Controls.UI.WinForms.VideoCapture;
@@ -545,6 +550,112 @@ namespace CaldaVan.DigitalWatchdog.Driver
                 // Errors are logged and swallowed here, unlike Connect, so a caller never sees a
                 // failed disconnect.
                 Logger.Write($"ERROR: {ex.ToString()}");
+            }
+        }
+
+        private const string API_MODULE_INFORMATION = "api/moduleInformation";
+        private const string API_GET_CAMERAS_EX = "ec2/getCamerasEx";
+
+        /// <summary>
+        /// Asks the recorder for its server version. The quick configuration calls this by
+        /// reflection; an HTTP error gives null and stays in HttpClientManager.Error.
+        /// </summary>
+        public string GetFirmwareVersion(string rtuName, string address, ushort port, string username, string password, Data.ProtocolType protocol)
+        {
+            try
+            {
+                Logger.Write($"Call DigitalWatchdog.Driver.{nameof(DigitalWatchdogCamera)}.{nameof(GetFirmwareVersion)}(rtuName:{rtuName}, address:{address}, port:{port}, username:{username}, password:*****, protocol:{protocol})");
+                HttpClientManager.Initialize(Logger, address, port, username, password, protocol);
+                string response = HttpClientManager.Get(API_MODULE_INFORMATION);
+                if (HttpClientManager.HasError)
+                    return null;
+                return (string)JObject.Parse(response).SelectToken("reply.version");
+            }
+            catch (Exception ex)
+            {
+                Logger.Write($"ERROR: {ex.ToString()}");
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Asks the recorder for its cameras, leaving out the dummy ones, each as a new camera node
+        /// with its stream URLs and, for a PTZ camera, its presets. The quick configuration calls
+        /// this by reflection; an HTTP error goes into the collection's Error.
+        /// </summary>
+        public AutoDetectedCameraManagerCollection GetCameras(string rtuName, string address, ushort port, string username, string password, Data.ProtocolType protocol)
+        {
+            try
+            {
+                Logger.Write($"Call DigitalWatchdog.Driver.{nameof(DigitalWatchdogCamera)}.{nameof(GetCameras)}(rtuName:{rtuName}, address:{address}, port:{port}, username:{username}, password:*****, protocol:{protocol})");
+                AutoDetectedCameraManagerCollection results = new AutoDetectedCameraManagerCollection();
+                HttpClientManager.Initialize(Logger, address, port, username, password, protocol);
+                string response = HttpClientManager.Get(API_GET_CAMERAS_EX);
+                if (HttpClientManager.HasError)
+                {
+                    results.Error = HttpClientManager.Error;
+                    return results;
+                }
+
+                CameraObjects cameraObjects = new CameraObjects { cameras = JsonConvert.DeserializeObject<List<CameraObject>>(response) };
+                foreach (CameraObject cameraObject in cameraObjects.Where(x => x.IsValid))
+                {
+                    ISDigitalWatchdogCamera camera = ISDigitalWatchdogCamera.CreateCamera();
+                    camera.Name = cameraObject.name;
+                    camera.CameraID = cameraObject.mac;
+                    string ptzCapabilities = GetAddParam(cameraObject, "ptzCapabilities");
+                    camera.PTZEnabled = ptzCapabilities != null && ptzCapabilities != "0";
+                    // streamUrls holds a JSON object of stream number to URL.
+                    string streamUrls = GetAddParam(cameraObject, "streamUrls");
+                    camera.DetectedURLs = (streamUrls == null) ? new List<string>() : JsonConvert.DeserializeObject<Dictionary<string, string>>(streamUrls).Values.ToList();
+                    if (camera.PTZEnabled)
+                        AddPresets(camera, cameraObject.id, results);
+                    results.Add(camera);
+                }
+                return results;
+            }
+            catch (Exception ex)
+            {
+                Logger.Write($"ERROR: {ex.ToString()}");
+                throw;
+            }
+        }
+
+        private static string GetAddParam(CameraObject camera, string name)
+        {
+            Addparam param = camera.addParams?.FirstOrDefault(x => x.name == name);
+            return param?.value;
+        }
+
+        /// <summary>
+        /// Puts the camera's presets under its Presets node. A camera the recorder answers with an
+        /// error for keeps none.
+        /// </summary>
+        private void AddPresets(ISDigitalWatchdogCamera camera, string cameraId, AutoDetectedCameraManagerCollection results)
+        {
+            string response = HttpClientManager.Get(PtzParameters.API_PTZ_COMMAND + "?command=" + PtzParameters.API_PTZ_COMMAND_PARAMETER_GET_PRESETS
+                + "&cameraId=" + Uri.EscapeDataString(cameraId));
+            if (HttpClientManager.HasError)
+            {
+                results.Error = HttpClientManager.Error;
+                return;
+            }
+
+            PresetObject presetObject = JsonConvert.DeserializeObject<PresetObject>(response);
+            if (presetObject.error != "0")
+            {
+                Logger.Write("Presets of " + camera.Name + ": " + presetObject.errorString);
+                return;
+            }
+
+            ISGenProtoNode presets = camera.FindNodeByAddress("Presets");
+            foreach (PresetReply reply in presetObject.reply)
+            {
+                ISGenProtoNode preset = new ISGenProtoNode();
+                preset.NodeType = GenProtoNodeType.Preset;
+                preset.Address = reply.id;
+                preset.Name = reply.name;
+                presets.Add(preset);
             }
         }
 
