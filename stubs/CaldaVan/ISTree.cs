@@ -90,16 +90,7 @@ namespace CaldaVan.ISTree
 		/// The nodes this one refers to, as an action refers to the camera it moves.
 		/// </summary>
 		public List<ISObject> References { get; private set; }
-		public ISProject Project
-		{
-			get
-			{
-				ISObject node = this;
-				while (node != null && !(node is ISProject))
-					node = node.Parent;
-				return node as ISProject;
-			}
-		}
+		public ISProject Project { get { return this as ISProject ?? FindParent<ISProject>(); } }
 		#endregion
 
 		#region methods
@@ -115,6 +106,16 @@ namespace CaldaVan.ISTree
 		public bool Contains(ISObject child)
 		{
 			return Children.Contains(child);
+		}
+		/// <summary>
+		/// The nearest node of that type up the parents, or null.
+		/// </summary>
+		protected T FindParent<T>() where T : ISObject
+		{
+			ISObject node = Parent;
+			while (node != null && !(node is T))
+				node = node.Parent;
+			return node as T;
 		}
 		public bool HasParent(ISObject node, bool directOnly)
 		{
@@ -229,16 +230,7 @@ namespace CaldaVan.ISTree
 		/// The recorder this camera stands under, found up the parents.
 		/// </summary>
 		[DoNotSerialize]
-		public ISRTU RTUParent
-		{
-			get
-			{
-				ISObject node = Parent;
-				while (node != null && !(node is ISRTU))
-					node = node.Parent;
-				return node as ISRTU;
-			}
-		}
+		public ISRTU RTUParent { get { return FindParent<ISRTU>(); } }
 
 		public virtual UIRuleType GetComboValues(PropertyInfo property, UIStringTable stringTable, out List<ComboItem> values)
 		{
@@ -285,16 +277,7 @@ namespace CaldaVan.ISTree
 		/// The driver this recorder stands under, found up the parents.
 		/// </summary>
 		[DoNotSerialize]
-		public ISDriver Driver
-		{
-			get
-			{
-				ISObject node = Parent;
-				while (node != null && !(node is ISDriver))
-					node = node.Parent;
-				return node as ISDriver;
-			}
-		}
+		public ISDriver Driver { get { return FindParent<ISDriver>(); } }
 		public string FirmwareVersion { get; set; }
 		/// <summary>
 		/// Full name of the quick configuration form, made with this recorder.
