@@ -215,8 +215,10 @@ namespace CaldaVan.DigitalWatchdog.Data
                 }
 
                 // Ticks every 1000 ms from a due time of 0, passing this form as state. Completion
-                // is driven by the timer, not by the end of the driver calls above.
-                AutoDetectTimer = new System.Threading.Timer(new System.Threading.TimerCallback(AutoDetectCallback), this, 0, 1000);
+                // is driven by the timer, not by the end of the driver calls above. It is started
+                // only once assigned, since the first tick stops it through AutoDetectTimer.
+                AutoDetectTimer = new System.Threading.Timer(new System.Threading.TimerCallback(AutoDetectCallback), this, System.Threading.Timeout.Infinite, 1000);
+                AutoDetectTimer.Change(0, 1000);
             }
             catch (Exception ex)
             {
