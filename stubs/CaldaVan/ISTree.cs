@@ -129,18 +129,20 @@ namespace CaldaVan.ISTree
 
 		public string GetPropertyValue(string name, string defaultValue)
 		{
-			object value;
-			return _properties.TryGetValue(name, out value) ? (string)value : defaultValue;
+			return StoredValue(name, defaultValue);
 		}
 		public bool GetPropertyValue(string name, bool defaultValue)
 		{
-			object value;
-			return _properties.TryGetValue(name, out value) ? (bool)value : defaultValue;
+			return StoredValue(name, defaultValue);
 		}
 		public int GetPropertyValue(string name, int defaultValue)
 		{
+			return StoredValue(name, defaultValue);
+		}
+		private T StoredValue<T>(string name, T defaultValue)
+		{
 			object value;
-			return _properties.TryGetValue(name, out value) ? (int)value : defaultValue;
+			return _properties.TryGetValue(name, out value) ? (T)value : defaultValue;
 		}
 		public void SetPropertyValue(string name, string value)
 		{

@@ -45,8 +45,6 @@ namespace CaldaVan.VideoCommon
 		public bool IsConnected { get; protected set; }
 		public bool InPlaybackMode { get; protected set; }
 		public bool IsRecording { get; protected set; }
-		public Point Location { get; private set; }
-		public Size Size { get; private set; }
 		public virtual bool IsPTZSupported { get { return false; } }
 		public abstract Control VideoViewerWinForms { get; set; }
 		#endregion
@@ -79,11 +77,9 @@ namespace CaldaVan.VideoCommon
 		}
 		public virtual void ChangeLocation(Point point)
 		{
-			Location = point;
 		}
 		public virtual void ChangeSize(Size size)
 		{
-			Size = size;
 		}
 
 		protected void OnVideoStatus(object sender, VideoStatusArgs e)
