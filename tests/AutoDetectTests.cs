@@ -158,14 +158,18 @@ namespace CaldaVan.DigitalWatchdog.Tests
 		}
 
 		[Fact]
-		public void WrongPassword_IsReportedThroughTheButton()
+		public void WrongPassword_IsReportedThroughTheButton_AndDropsNoStoredCamera()
 		{
+			Host.AddCamera(_rtu, "Yard", "00-1A-2B-3C-4D-02");
 			_rtu.Password = "wrong";
 			DigitalWatchdogQuickConfig form = Host.OpenQuickConfig(_rtu);
 			Detect(form);
 
 			Assert.Equal(new[] { "Invalid username and/or password." }, _errors);
-			Assert.Empty(form.Cameras);
+			Assert.Equal(new[] { "Yard" }, form.Cameras.Select(x => x.Name));
+			List<object> deletes = new List<object>();
+			form.OnOK(new List<object>(), new List<object>(), deletes);
+			Assert.Empty(deletes);
 		}
 	}
 }

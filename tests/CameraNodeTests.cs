@@ -39,6 +39,13 @@ namespace CaldaVan.DigitalWatchdog.Tests
 			Assert.Equal(camera.DetectedURLs, stored.DetectedURLs);
 			Assert.Equal(new[] { "rtsp://127.0.0.1:8554/s0", "rtsp://127.0.0.1:8554/s1" }, SelectedURLCombo(stored).Select(x => x.Text));
 			Assert.Equal(new object[] { 0, 1 }, SelectedURLCombo(stored).Select(x => x.Value));
+
+			// A shorter list leaves none of the longer one's URLs stored.
+			camera.DetectedURLs = new List<string> { "rtsp://127.0.0.1:8554/s2" };
+			Assert.Equal(new[] { "rtsp://127.0.0.1:8554/s2" }, ((ISDigitalWatchdogCamera)rtu.Project.Clone(camera, true)).DetectedURLs);
+			camera.DetectedURLs = new List<string>();
+			Assert.Empty(((ISDigitalWatchdogCamera)rtu.Project.Clone(camera, true)).DetectedURLs);
+			Assert.Null(camera.GetPropertyValue("DetectedURL1", null));
 		}
 	}
 }

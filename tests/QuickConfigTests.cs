@@ -48,6 +48,17 @@ namespace CaldaVan.DigitalWatchdog.Tests
 		}
 
 		[Fact]
+		public void OnOK_SavesAFirmwareVersionEditedAlone()
+		{
+			ISDigitalWatchdogRTU rtu = Host.AddRecorder(_project);
+			DigitalWatchdogQuickConfig form = Host.OpenQuickConfig(rtu);
+			form.FirmwareVersion = "4.2.0.32842";
+			form.OnOK(_changes, _adds, _deletes);
+
+			Assert.Equal("4.2.0.32842", Assert.IsType<ISDigitalWatchdogRTU>(Assert.Single(_changes)).FirmwareVersion);
+		}
+
+		[Fact]
 		public void OnOK_DeletesRemovedCamerasThatNothingReferences_AndAddsNewRows()
 		{
 			ISDigitalWatchdogRTU rtu = Host.AddRecorder(_project);

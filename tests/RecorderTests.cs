@@ -23,6 +23,10 @@ namespace CaldaVan.DigitalWatchdog.Tests
 			Assert.Null(rtu.CreateRTU("Digital Watchdog", "Other NVR", project));
 			Assert.Null(rtu.CreateRTU("Other", "DW Spectrum NVR", project));
 
+			// A camera the host adds under the recorder has its Presets node.
+			ISDigitalWatchdogCamera child = Assert.IsType<ISDigitalWatchdogCamera>(rtu.CreateChild());
+			Assert.NotNull(child.FindNodeByAddress("Presets"));
+
 			Host.AddCamera(rtu, "Lobby", "AA-BB-CC-DD-EE-01");
 			Assert.Equal("IPAddress:127.0.0.1,Port:7001,Protocol:Rtsp,Username:admin,Password:**********,Cameras:1", rtu.ToString());
 		}

@@ -205,7 +205,7 @@ namespace CaldaVan.DigitalWatchdog.Data
                 AutoDetectedCameras = (AutoDetectedCameraManagerCollection)getCameraListMethod.Invoke(DigitalWatchdogCamera, new object[] { RTU.Name, RTU.IPAddress, RTU.Port, RTU.Username, RTU.Password, RTU.Protocol }); ;
 
                 // An error from the driver is reported, but the timer is still started. The merge
-                // then runs on whatever collection GetCameras returned.
+                // then runs on whatever collection GetCameras returned, and removes nothing.
                 if (AutoDetectedCameras.HasError)
                 {
                     string error = AutoDetectedCameras.Error;
@@ -331,7 +331,7 @@ namespace CaldaVan.DigitalWatchdog.Data
 
                         // PTZPresetsChanged is set only when something was actually removed, so an
                         // unchanged preset list does not count as a change.
-                        if (presetstodelete.Count > 0)
+                        if (presetstodelete.Count > 0 && !AutoDetectedCameras.HasError)
                         {
                             foreach (ISGenProtoNode preset in presetstodelete)
                                 presets.Remove(preset);
@@ -362,7 +362,8 @@ namespace CaldaVan.DigitalWatchdog.Data
                         }
                     }
 
-                    if (!foundautodetect)
+                    // A detection that failed is no list of the recorder's cameras.
+                    if (!foundautodetect && !AutoDetectedCameras.HasError)
                     {
                         //
                         // remove unused cameras on auto detect
@@ -409,10 +410,10 @@ namespace CaldaVan.DigitalWatchdog.Data
             AutoDetectProgress(this, new ProgressArgs(PercentComplete, args.Message));
         }
         /// <summary>
-        /// FirmwareVersion and the per-camera fields are not part of this comparison. Camera
-        /// changes are checked separately in Changed.
+        /// The per-camera fields are not part of this comparison. Camera changes are checked
+        /// separately in Changed.
         /// </summary>
-        public bool RTUChanged { get { return RTU.Name != InterfaceName || RTU.IPAddress != IPAddress || RTU.Port != Port || RTU.Protocol != Protocol || RTU.Username != Username || RTU.Password != Password; } }
+        public bool RTUChanged { get { return RTU.Name != InterfaceName || RTU.IPAddress != IPAddress || RTU.Port != Port || RTU.Protocol != Protocol || RTU.Username != Username || RTU.Password != Password || RTU.FirmwareVersion != FirmwareVersion; } }
         public bool Changed()
         {
             if (RTUChanged)

@@ -109,13 +109,14 @@ namespace CaldaVan.DigitalWatchdog.Data
 			set
 			{
 				_detectedURLs = value;
-				// Only indices 0..Count-1 are written. Entries left over from a longer earlier
-				// list stay stored and will reappear on the next fresh load. For example, 3 stored
-				// URLs replaced by 1 still read back as 3.
-				if (_detectedURLs != null && _detectedURLs.Count > 0)
+				// Indices 0..Count-1 are written, and entries left over from a longer earlier list
+				// are cleared, so 3 stored URLs replaced by 1 read back as 1.
+				if (_detectedURLs != null)
 				{
 					for (int i = 0; i < _detectedURLs.Count; i++)
 						SetPropertyValue("DetectedURL" + i.ToString(), _detectedURLs[i]);
+					for (int i = _detectedURLs.Count; GetPropertyValue("DetectedURL" + i.ToString(), null) != null; i++)
+						SetPropertyValue("DetectedURL" + i.ToString(), null);
 				}
 			}
 		}

@@ -97,7 +97,7 @@ namespace CaldaVan.DigitalWatchdog.Data
 		public override ISObject CreateChild()
 		{
 			//returns a new camera
-			ISObject camera = new ISDigitalWatchdogCamera();
+			ISObject camera = ISDigitalWatchdogCamera.CreateCamera();
 			return camera;
 		}
 		public override ISRTU CreateRTU(string vendor, string device, ISProject project, ISDriver driver = null)
