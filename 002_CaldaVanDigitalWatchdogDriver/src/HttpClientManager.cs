@@ -67,8 +67,8 @@ namespace CaldaVan.DigitalWatchdog.Driver
         #region HTTP Client lifecycle management (private static)
         /// <summary>
         /// This must run before any other member, because Logger is only assigned here and every
-        /// other method writes to it. Calling it again replaces the client without disposing the
-        /// previous one.
+        /// other method writes to it. Calling it again disposes the previous client and replaces
+        /// it.
         /// </summary>
         public static void Initialize(LoggerBase logger, string address, int port, string username, string password, Data.ProtocolType protocol)
         {
@@ -84,6 +84,8 @@ namespace CaldaVan.DigitalWatchdog.Driver
                 _username = username;
                 _password = password;
                 _protocol = protocol;
+                if (_client != null)
+                    _client.Dispose();
                 _client = new HttpClient();
                 SetupClient(address, port, username, password, protocol);
                 // This is set last, so a failure in SetupClient leaves the manager uninitialized
@@ -234,8 +236,8 @@ namespace CaldaVan.DigitalWatchdog.Driver
             try
             {
                 // Error is cleared on every GET, so HasError always describes the most recent GET
-                // only. A request skipped because its URI is not well formed leaves Error empty
-                // and returns "".
+                // only. A request skipped because its URI is not well formed sets Error and
+                // returns "".
                 Error = ""; // Clear any errors
 
                 Logger.Write("Call DigitalWatchdog.Driver.HttpClientManager.GetAsync(apiCommand:" + apiCommand + 
@@ -304,7 +306,13 @@ namespace CaldaVan.DigitalWatchdog.Driver
                             Error = response.ToString();
                         }
                         Logger.Write(Error);
+                        response.Dispose();
                     }
+                }
+                else
+                {
+                    Error = "GET request URI is not well formed for API command: " + apiCommand;
+                    Logger.Write(Error);
                 }
             }            
             catch (Exception ex)
@@ -381,6 +389,10 @@ namespace CaldaVan.DigitalWatchdog.Driver
                     HttpResponseMessage response = await _client.PostAsync(requestUri, null);
                     responseString = await response.Content.ReadAsStringAsync();                    
                     Logger.Write("POST (response): " + responseString);
+                }
+                else
+                {
+                    throw new UriFormatException("POST request URI is not well formed for API command: " + apiCommand);
                 }
                 return responseString;
             }

@@ -65,8 +65,8 @@ namespace CaldaVan.DigitalWatchdog.Driver
                             Y = result.reply.y;
                             Z = result.reply.z;
                         }
-                        Speed = 1.0M;
                     }                    
+                    Speed = 1.0M;
                 }
                 catch (Exception ex)
                 {
