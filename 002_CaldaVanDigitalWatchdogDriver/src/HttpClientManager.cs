@@ -84,8 +84,7 @@ namespace CaldaVan.DigitalWatchdog.Driver
                 _username = username;
                 _password = password;
                 _protocol = protocol;
-                if (_client != null)
-                    _client.Dispose();
+                TeardownClient();
                 _client = new HttpClient();
                 SetupClient(address, port, username, password, protocol);
                 // This is set last, so a failure in SetupClient leaves the manager uninitialized
